@@ -1,0 +1,202 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+
+using Bralerio.Shared.DataAccess;
+using Bralerio.Shared.Report;
+
+using Bralerio.Shared.VMGold;
+using Bralerio.AppServices.Exception;
+
+namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
+{
+	public class PolicyRegisterMI : IProcessReportData
+	{
+		private CommonLib commonLibSQLDAL;
+		Bralerio.Shared.DataAccess.DataLib dataLibrary = null;
+		private enum ReportType: byte 
+		{
+			PolicyRegister  = 1,
+			PendingPolicies = 2
+		}
+
+		public PolicyRegisterMI()
+		{
+		}
+
+		public PolicyRegisterMI(Bralerio.Shared.DataAccess.DataLib dataLib)
+		{
+			dataLibrary = dataLib;
+		}
+
+
+		///<Summary>
+		/// ProcessReportData
+		///</Summary>
+		///<param name="processParameters"></param>
+		///<returns>DataSet</returns>
+		public  DataSet ProcessReportData(ProcessParameters processParameters)
+		{
+			DataSet dataSet;
+			DataTable dtPolicyRegister = null;
+			DataView dvConGroups=null;
+			DataView dvPolicyHolders=null;
+			DataView dvInsurers=null;
+			DataView dtProducts = null,dtPolicyNumber=null;
+			DataView dtBranch=null;
+			DataView dtSalesChannel=null,dtPolicyStatus=null;	
+			DataView dtAgency = null;
+				
+			string startDate="", endDate="", agencyIDs="", salesChannelBranchIDs="", salesChannelIDs="", grouIDs="", pholderIDs="", insurerIDs="", productIDs="",policystatusID="";
+			int pageNumber=0,pagesize=0;			
+			
+			string whereClause="";
+			string polinumber = string.Empty;
+			string whereClauseCF = string.Empty;
+            string criteriaClause = string.Empty;
+
+			IDbConnection connPaymaster = null;
+			
+			PolicyRegisterMI.ReportType reportType;
+			try
+			{
+
+				commonLibSQLDAL = new CommonLib(dataLibrary);
+
+				connPaymaster = dataLibrary.GetConnection();              
+
+				startDate=processParameters.Item("StartDate").Value.ToString();
+				endDate=processParameters.Item("EndDate").Value.ToString();
+                criteriaClause = processParameters.Item("WhereClause").Value.ToString();
+				if (processParameters.Item("WhereClauseCF") != null)
+				{
+                    whereClauseCF = Convert.ToString(processParameters.Item("WhereClauseCF").Value);
+				}
+				reportType = (PolicyRegisterMI.ReportType)processParameters.Item("ReportType").Value;
+				dvConGroups=(DataView)processParameters.Item("TempCustomerGroupTable").Value;
+				dvPolicyHolders=(DataView)processParameters.Item("TempPolicyHolderTable").Value;
+				dvInsurers=(DataView)processParameters.Item("TempInsurerTable").Value;
+				dtProducts=(DataView)processParameters.Item("TempProductTable").Value;
+				dtBranch=(DataView)processParameters.Item("TempBranchTable").Value;
+				dtSalesChannel=(DataView)processParameters.Item("TempSaleChnlTable").Value;
+				dtPolicyStatus=(DataView)processParameters.Item("TempPolicyStatusTable").Value;
+				dtAgency = (DataView)processParameters.Item("TempAgencyTable").Value;
+				pageNumber=Convert.ToInt16(processParameters.Item("PageNumber").Value);
+				pagesize=Convert.ToInt16(processParameters.Item("PageSize").Value);
+				if (processParameters.Item("TempPolicyNumber") != null)
+				{
+                    dtPolicyNumber = (DataView)processParameters.Item("TempPolicyNumber").Value;
+				}
+				if(dtAgency != null && dtAgency.Count != 0)
+				{
+                    agencyIDs = commonLibSQLDAL.CreateTempTable(connPaymaster, "TempAgencyTable", dtAgency, "LookUpID");
+				}
+				else
+				{
+                    commonLibSQLDAL.DropTempTable(connPaymaster, "TempAgencyTable");
+				}
+				if(dtBranch != null && dtBranch.Count != 0)
+				{
+                    salesChannelBranchIDs = commonLibSQLDAL.CreateTempTable(connPaymaster, "TempSaleChnlBranchTable", dtBranch, "LookUpID");
+				}
+				else
+				{
+                    commonLibSQLDAL.DropTempTable(connPaymaster, "TempSaleChnlBranchTable");
+				}
+				if(dtSalesChannel != null && dtSalesChannel.Count != 0)
+				{
+                    salesChannelIDs = commonLibSQLDAL.CreateTempTable(connPaymaster, "TempSalesChannelTable", dtSalesChannel, "LookUpID");
+				}
+				else
+				{
+                    commonLibSQLDAL.DropTempTable(connPaymaster, "TempSalesChannelTable");
+				}
+				if(dvInsurers != null && dvInsurers.Count != 0)
+				{
+                    insurerIDs = commonLibSQLDAL.CreateTempTable(connPaymaster, "TempInsurerTable", dvInsurers, "LookUpID");
+				}
+				else
+				{
+                    commonLibSQLDAL.DropTempTable(connPaymaster, "TempInsurerTable");
+				}
+				if(dtProducts != null && dtProducts.Count != 0)
+				{
+                    productIDs = commonLibSQLDAL.CreateTempTable(connPaymaster, "TempProductTable", dtProducts, "LookUpID");
+				}
+				else
+				{
+                    commonLibSQLDAL.DropTempTable(connPaymaster, "TempProductTable");
+				}
+				if(dvConGroups != null && dvConGroups.Count != 0)
+				{
+                    grouIDs = commonLibSQLDAL.CreateTempTable(connPaymaster, "TempGrouTable", dvConGroups, "GrouID");
+				}
+				else
+				{
+                    commonLibSQLDAL.DropTempTable(connPaymaster, "TempGrouTable");
+				}
+				if(dtPolicyNumber != null && dtPolicyNumber.Count != 0)
+				{
+                    polinumber = commonLibSQLDAL.CreateTempTable(connPaymaster, "TempPolicyNumber", dtPolicyNumber, "LookUpID");
+				}
+				else
+				{
+                    commonLibSQLDAL.DropTempTable(connPaymaster, "TempPolicyNumber");
+				}
+				if(dvPolicyHolders != null && dvPolicyHolders.Count != 0)
+				{
+                    pholderIDs = commonLibSQLDAL.CreateTempTable(connPaymaster, "TempCustomerTable", dvPolicyHolders, "LookUpId");
+				}
+				else
+				{
+                    commonLibSQLDAL.DropTempTable(connPaymaster, "TempCustomerTable");
+				}
+				if(dtPolicyStatus != null && dtPolicyStatus.Count != 0)
+				{
+                    policystatusID = commonLibSQLDAL.CreateTempTable(connPaymaster, "TempPolicyStatusTable", dtPolicyStatus, "LookUpID");
+				}
+				else
+				{
+                    commonLibSQLDAL.DropTempTable(connPaymaster, "TempPolicyStatusTable");
+				}
+                //Temperory table ends
+				if(startDate!="" && endDate!="")
+				{
+					startDate=Convert.ToDateTime(startDate).ToString("dd/MMM/yyyy");
+					endDate=Convert.ToDateTime(endDate).ToString("dd/MMM/yyyy");
+				}
+				int intReportType;
+				intReportType = (byte)reportType;
+				whereClause = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREPolicyRegister '" + agencyIDs + "','" + salesChannelBranchIDs + "','" + salesChannelIDs + "','" + grouIDs + "','" + pholderIDs + "','" + insurerIDs + "','" + productIDs + "','" + startDate + "','" + endDate + "'," + intReportType + "," + pageNumber + "," + pagesize + ",'" + polinumber + "','" + criteriaClause + "','" + policystatusID + "','" + whereClauseCF + "'";
+                dataSet = dataLibrary.ExecuteDataset(connPaymaster, CommandType.Text, whereClause);
+				dataSet.DataSetName="REPolicyRegisterData";
+				if(dataSet.Tables.Count>0)
+				{
+					dataSet.Tables[0].TableName="REPolicyRegisterData";
+					dataSet.Tables[1].TableName="TotalRowCount";
+				}
+            } 
+			catch(SqlException sqlExp)
+			{
+				throw new Bralerio.AppServices.Exception.Exception("SQL EXCEPTION occured in Bralerio.AppServices.DataAccess.SQLDAL.VMGold.MI.PolicyRegister.ProcessReportData() " + sqlExp.Message,sqlExp);
+			} 
+			catch(SystemException sysex)
+			{
+				throw new Bralerio.AppServices.Exception.Exception("SYSTEM EXCEPTION occured in Bralerio.AppServices.DataAccess.SQLDAL.VMGold.MI.PolicyRegister.ProcessReportData() " + sysex.Message,sysex);
+			}
+			finally
+			{
+				commonLibSQLDAL=null;
+				whereClause=null;
+				dvConGroups=null;
+				dvPolicyHolders=null;
+				dvInsurers=null;
+				dtProducts=null;
+				dtBranch=null;
+				dtSalesChannel=null;
+				dtAgency=null;
+			}
+			return dataSet;
+		}	
+	}
+}
