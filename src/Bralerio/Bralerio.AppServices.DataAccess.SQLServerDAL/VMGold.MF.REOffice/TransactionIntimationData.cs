@@ -124,7 +124,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				throw;
 
 			}
-			catch(Exception)
+			catch(System.Exception)
 			{
 				//Roll back and throw the error to the caller
 				if(dbTransaction!=null)

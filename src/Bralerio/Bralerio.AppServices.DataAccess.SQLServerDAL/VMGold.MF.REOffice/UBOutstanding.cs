@@ -5,7 +5,6 @@ using System.Data.OleDb;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.VMGold;
-using Bralerio.Shared.CommonLibrary;
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 {
 	#region  UBOutstanding Data Class
@@ -146,7 +145,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				//Throw the error to the caller
 				throw;
 			}
-			catch(Exception)
+			catch(System.Exception)
 			{
 				//Throw the error to the caller
 				throw;

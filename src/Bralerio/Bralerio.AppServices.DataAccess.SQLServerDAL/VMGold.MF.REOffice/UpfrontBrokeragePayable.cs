@@ -90,7 +90,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				//Throw the error to the caller
 				throw;
 			}
-			catch(Exception)
+			catch(System.Exception)
 			{
 				//Throw the error to the caller
 				throw;

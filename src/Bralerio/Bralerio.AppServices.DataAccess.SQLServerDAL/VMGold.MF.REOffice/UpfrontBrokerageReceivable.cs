@@ -93,7 +93,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				throw;
 
 			}
-			catch(Exception)
+			catch(System.Exception)
 			{
 				//Throw the error to the caller
 				throw;

@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.OleDb;
-using Bralerio.AppServices.Logging;
-using Bralerio.Shared.CommonLibrary;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.VMGold;

@@ -1,5 +1,4 @@
 using System.Data;
-using Bralerio.AppServices.Logging;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;
 

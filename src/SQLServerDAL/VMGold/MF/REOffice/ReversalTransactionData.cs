@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using Bralerio.AppServices.Logging;
-using Bralerio.Shared.CommonLibrary;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.VMGold;

@@ -1,6 +1,4 @@
 using System.Data;
-using Bralerio.AppServices.Logging;
-using Bralerio.Shared.CommonLibrary;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;
 

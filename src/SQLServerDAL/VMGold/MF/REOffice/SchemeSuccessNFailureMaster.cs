@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using Bralerio.AppServices.Logging;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;
 

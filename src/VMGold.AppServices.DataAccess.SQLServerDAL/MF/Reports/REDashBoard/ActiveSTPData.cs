@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Data.OleDb;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.DataAccess;
-using Bralerio.Shared.CommonLibrary;
 using Bralerio.Shared.VMGold;
 using Exception = Bralerio.AppServices.Exception.Exception;
 

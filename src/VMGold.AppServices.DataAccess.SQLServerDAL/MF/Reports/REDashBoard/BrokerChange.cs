@@ -3,7 +3,6 @@ using System.Data.SqlClient;
 using System.Data.OleDb;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.DataAccess;
-using Bralerio.Shared.CommonLibrary;
 using Bralerio.Shared.VMGold;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF

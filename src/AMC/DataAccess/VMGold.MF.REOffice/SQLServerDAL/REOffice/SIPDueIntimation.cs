@@ -3,7 +3,6 @@ using System.Data;                                             //NS1.4-ND1.13
 using Bralerio.Shared.DataAccess;                              //NS1.4-NS1.13
 using Bralerio.Shared.Report;                                  //NS1.4-NS1.13
 using Bralerio.Shared.VMGold.Common;                           //NS1.13
-using Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.CommonLib;
 
 
 

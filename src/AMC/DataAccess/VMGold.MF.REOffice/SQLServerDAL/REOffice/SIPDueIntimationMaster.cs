@@ -1,7 +1,6 @@
 using System.Data;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.DataAccess;
-using Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.CommonLib;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 {

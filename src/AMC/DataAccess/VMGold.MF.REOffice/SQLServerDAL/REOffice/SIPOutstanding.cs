@@ -3,7 +3,6 @@ using System.Data;                                              //NS1.4
 using Bralerio.Shared.DataAccess;                               //NS1.4
 using Bralerio.Shared.Report;                                   //NS1.4
 using Bralerio.Shared.VMGold.Common;
-using Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.CommonLib;
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 {
 	/// <summary>

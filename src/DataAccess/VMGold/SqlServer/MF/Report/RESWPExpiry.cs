@@ -4,7 +4,6 @@ using System.Data.OleDb;
 using System.Data.SqlClient;
 
 using Bralerio.Shared.DataAccess;
-using Bralerio.Shared.Common;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.VMGold;
 using Bralerio.Shared.VMGold.Common;

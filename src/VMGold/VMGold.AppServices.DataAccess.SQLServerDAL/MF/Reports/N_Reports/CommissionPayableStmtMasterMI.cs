@@ -2,7 +2,6 @@ using System.Data;
 using System.Data.SqlClient;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.DataAccess;
-using Bralerio.Shared.CommonLibrary;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 {

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Data.OleDb;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.DataAccess;
-using Bralerio.Shared.CommonLibrary;
 using Bralerio.Shared.VMGold;
 using Exception = Bralerio.AppServices.Exception.Exception;
 
@@ -37,7 +36,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             string stmtCreateTempDistributorTable = "";
             string navDate = null;
             string tranDate = "";
-            DALCommon dalCommon = null;
+            SQLDALCommon dalCommon = null;
             IDbConnection connection = null;
             CommonLib commonLibSQLDAL = null;
             int currentPage = 0;
@@ -188,7 +187,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 						* In case of all operational navs are required, TempNav needs to be dropped.*/
                         if (navDate != null)
                         {
-                            dalCommon = new DALCommon(dataLibrary);
+                            dalCommon = new SQLDALCommon(dataLibrary);
                             dalCommon.CreateTempNavUpToTable(connection, "TempNavUpToData", 0, navDate, tranDate, tempCusomerTable);
                         }
                         else

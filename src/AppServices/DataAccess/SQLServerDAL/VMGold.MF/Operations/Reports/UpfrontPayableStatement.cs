@@ -6,7 +6,6 @@ using System.Data.OleDb;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.VMGold;
 using Bralerio.Shared.VMGold.Common;
-using Bralerio.Shared.CommonLibrary;
 using Bralerio.Shared.DataAccess;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
@@ -120,7 +119,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 throw;
             }
-            catch (Exception Ex)
+            catch (System.Exception Ex)
             {
                 throw;
             }
@@ -177,7 +176,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 throw;
             }
-            catch (Exception Ex)
+            catch (System.Exception Ex)
             {
                 throw;
             }
@@ -201,7 +200,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 DAL = new UpfrontPayableStatement(dataLibrary);
                 return DAL.ProcessReportData(processParameters);
             }
-            catch (Exception Ex)
+            catch (System.Exception Ex)
             {
                 throw;
             }

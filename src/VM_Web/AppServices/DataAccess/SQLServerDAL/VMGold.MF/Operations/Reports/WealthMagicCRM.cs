@@ -6,7 +6,6 @@ using Bralerio.Shared;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.VMGold;
 using Bralerio.Shared.VMGold.Common;
-using Bralerio.Shared.CommonLibrary;
 using Bralerio.Shared.DataAccess;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
