@@ -149,7 +149,24 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
         }
 
+        /// <summary>
+        /// (Re)creates #tableName holding each fund's latest NAV dated on or before navDate (only fund fundID when it is not 0).
+        /// </summary>
+        internal void CreateTempNavUpToTable(System.Data.IDbConnection conn, string tableName, int fundID, string navDate, string tranDate, System.Data.DataView customers)
+        {
+            string navTable = Bralerio.Shared.VMGold.DBSettings.AppDBName(dataLibrary.DBInUse) + "." + Bralerio.Shared.VMGold.DBSettings.DBObjectOwner + ".UXNavMast";
 
+            new CommonLib(dataLibrary).DropTempTable(conn, tableName);
+
+            System.Data.IDbDataParameter[] arrParam = new System.Data.IDbDataParameter[2];
+            arrParam[0] = new SqlParameter("@FundID", System.Data.SqlDbType.Int);
+            arrParam[0].Value = fundID;
+            arrParam[1] = new SqlParameter("@NavDate", System.Data.SqlDbType.VarChar);
+            arrParam[1].Value = navDate;
+
+            dataLibrary.ExecuteNonQuery(conn, System.Data.CommandType.Text, "SELECT n.FundID, n.NavDate, n.Nav INTO #" + tableName + " FROM " + navTable + " n"
+                + " WHERE (@FundID = 0 OR n.FundID = @FundID) AND n.NavDate = (SELECT MAX(m.NavDate) FROM " + navTable + " m WHERE m.FundID = n.FundID AND m.NavDate <= @NavDate)", arrParam);
+        }
 
     }
 }

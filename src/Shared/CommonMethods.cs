@@ -1,0 +1,6 @@
+namespace Bralerio.Shared.VMGold.Common
+{
+	public class CommonMethods
+	{
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Data;
+
+namespace Bralerio.Shared.Report
+{
+	public interface IProcessReportDataEx
+	{
+		DataSet ProcessReportDataEx(ProcessParameters processParameters, String methodName);
+	}
+}
