@@ -25,7 +25,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 		internal static string Echo(string name, string parameters, params string[] tempTables)
 		{
 			string[] names = parameters.Split(',');
-			string ids = string.Join(" || ';' || ", tempTables.Select(t => t.Split('.')).Select(t => "(SELECT group_concat(" + (t.Length > 1 ? t[1] : "LookUpID") + ") FROM #" + t[0] + ")"));
+			string ids = string.Join(" || ';' || ", tempTables.Select(t => t.Split('.')).Select(t => "COALESCE((SELECT group_concat(" + (t.Length > 1 ? t[1] : "LookUpID") + ") FROM #" + t[0] + "), '')"));
 			return "CREATE PROCEDURE " + name + " " + string.Join(", ", names.Select(n => "@" + n)) + " AS SELECT "
 				+ string.Join(", ", names.Select(n => "@" + n + " AS " + n)) + (ids.Length > 0 ? ", " + ids + " AS Temp" : "");
 		}
