@@ -86,7 +86,7 @@ namespace SqlServerStandIn
 		{
 			if (batch.Length == 0)
 				return;
-			Match create = Regex.Match(batch, @"^CREATE\s+PROC(?:EDURE)?\s+([\w.\[\]]+)\s*\(?(.*?)\)?\s+AS\s+(.*)$", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+			Match create = Regex.Match(batch, @"^CREATE\s+PROC(?:EDURE)?\s+([\w.\[\]]+)\s*\(?\s*((?:@.*?)?)\)?\s+AS\s+(.*)$", RegexOptions.Singleline | RegexOptions.IgnoreCase);
 			if (create.Success)
 			{
 				string names = string.Join(",", create.Groups[2].Value.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
