@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 {
-	/// <summary>Jobs 9-13: upfront brokerage earnings, outstanding, payable and receivable.</summary>
+	/// <summary>Jobs 9-13 and 38: upfront brokerage earnings, outstanding, payable and receivable; the commission payable statement.</summary>
 	public class BrokerageReportTests
 	{
 		private static ProcessParameters EarningsParameters(params object[] more)
@@ -114,6 +114,33 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 
 			Assert.Equal("2|20|1000", string.Join("|", statement.Rows[0]["BrokRate"], statement.Rows[0]["BrokAmount"], statement.Rows[0]["AmountInvested"]));
 			Assert.Equal("1|9.5|950", string.Join("|", statement.Rows[1]["BrokRate"], statement.Rows[1]["BrokAmount"], statement.Rows[1]["AmountInvested"]));
+		}
+
+		private const string CommissionStatement = "CREATE TABLE UXCommission (CommDate TEXT, Amount REAL); INSERT INTO UXCommission VALUES ('2024-04-20', 10), ('2024-04-05', 20), ('2024-05-02', 30)\nGO\n"
+			+ "CREATE PROCEDURE spRECommissionPayableStatement @fromDate, @toDate AS SELECT CommDate, Amount FROM UXCommission WHERE CommDate BETWEEN @fromDate AND @toDate "
+			+ "AND (SELECT COUNT(*) FROM #TempSalesChannel) + (SELECT COUNT(*) FROM #TempInsurer) + (SELECT COUNT(*) FROM #TempProduct) = 6";
+
+		private static DataSet CommissionStatementFor(DataLib dataLib, string fromDate, string toDate)
+		{
+			return new CommissionPayableStmtMasterMI(dataLib).ProcessReportData(Host.Params("FromDate", fromDate, "ToDate", toDate,
+				"TempSalesChannel", Host.View(3, 4), "TempInsurer", Host.View(40, 41), "TempProduct", Host.View(80, 81)));
+		}
+
+		[Fact]
+		public void CommissionPayableStatementAddsTheDirectRatesOfItsDateRange()
+		{
+			DataSet result = CommissionStatementFor(Host.Seeded(CommissionStatement, Host.Echo("spGetCommissionDirectRates", "MinDate,MaxDate")), "2024-04-01", "2024-04-30");
+
+			Assert.Equal("2024-04-20|10/2024-04-05|20", Host.Line(result.Tables["CommPayaStmt"]));
+			Assert.Equal("05/04/2024|20/04/2024", Host.Line(result.Tables[1]));
+		}
+
+		[Fact]
+		public void AnEmptyCommissionPayableStatementAsksNoRates()
+		{
+			DataSet result = CommissionStatementFor(Host.Seeded(CommissionStatement), "2025-01-01", "2025-01-31");
+
+			Assert.Equal(0, ((DataTable)Assert.Single(result.Tables)).Rows.Count);
 		}
 	}
 }
