@@ -1,4 +1,5 @@
 using System.Data;
+using System.Linq;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;
 using Xunit;
@@ -10,13 +11,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 	{
 		private static ProcessParameters EarningsParameters(params object[] more)
 		{
-			ProcessParameters parameters = Host.Params("startDate", "2024-04-01", "endDate", "2024-04-30", "orderBy", "A", "TempDistributor", Host.View(1, 2),
+			object[] items = { "startDate", "2024-04-01", "endDate", "2024-04-30", "orderBy", "A", "TempDistributor", Host.View(1, 2),
 				"TempBranches", Host.View(10, 20), "TempSalesChannel", Host.View(3, 4), "TempPrincipalBroker", Host.View(5, 6), "TempFundClass", Host.View(12, 13),
 				"TempScheme", Host.View(14, 15), "TempCustomer", Host.View(7, 8), "getSummary", 1, "ARNNumb", "ARN-1", "OnBasis", 0, "currentPage", 2, "pageSize", 25,
-				"filtCondition", "x > 1");
-			for (int i = 0; i < more.Length; i += 2)
-				parameters.Add((string)more[i], more[i + 1]);
-			return parameters;
+				"filtCondition", "x > 1" };
+			return Host.Params(items.Concat(more).ToArray());
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System.Data;
+using System.Linq;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;
 using Xunit;
@@ -35,12 +36,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 
 		private static ProcessParameters AumParameters(params object[] more)
 		{
-			ProcessParameters parameters = Host.Params("ISDPA", null, "TempCustomerTable", Host.View(7, 8), "TempFundTable", Host.View(1, 2), "TempSalesChannelTable", Host.View(3, 4),
+			object[] items = { "ISDPA", null, "TempCustomerTable", Host.View(7, 8), "TempFundTable", Host.View(1, 2), "TempSalesChannelTable", Host.View(3, 4),
 				"TempBranchTable", Host.View(10, 20), "TempDistributorTable", Host.View(5, 6), "TranDateUpTo", "Null", "CurrentPage", 1, "PageSize", 20, "ISPaging", 1,
-				"OrderBy", "Fund", "WhereClause", "Units > 0");
-			for (int i = 0; i < more.Length; i += 2)
-				parameters.Add((string)more[i], more[i + 1]);
-			return parameters;
+				"OrderBy", "Fund", "WhereClause", "Units > 0" };
+			return Host.Params(items.Concat(more).ToArray());
 		}
 
 		[Fact]

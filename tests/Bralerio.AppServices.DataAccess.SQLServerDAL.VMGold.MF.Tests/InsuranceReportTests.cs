@@ -1,4 +1,5 @@
 using System.Data;
+using System.Linq;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;
 using Xunit;
@@ -18,12 +19,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 		/// <summary>Every filter the MI reports read: groups (GrouID), policy holders, insurers, branches, sales channels, agencies and policy numbers.</summary>
 		private static ProcessParameters MIParameters(params object[] more)
 		{
-			ProcessParameters parameters = Host.Params("StartDate", "2024-04-01", "EndDate", "2024-04-30", "PageNumber", 2, "PageSize", 20, "WhereClauseCF", "Sum > 0",
+			object[] items = { "StartDate", "2024-04-01", "EndDate", "2024-04-30", "PageNumber", 2, "PageSize", 20, "WhereClauseCF", "Sum > 0",
 				"TempCustomerGroupTable", Host.View("GrouID", 5, 6), "TempPolicyHolderTable", Host.View(7, 8), "TempInsurerTable", Host.View(40, 41), "TempBranchTable", Host.View(10, 20),
-				"TempSaleChnlTable", Host.View(3, 4), "TempAgencyTable", Host.View(9, 11), "TempPolicyNumber", Host.View(70, 71), "ParagraphBefore", "", "ParagraphAfter", "");
-			for (int i = 0; i < more.Length; i += 2)
-				parameters.Add((string)more[i], more[i + 1]);
-			return parameters;
+				"TempSaleChnlTable", Host.View(3, 4), "TempAgencyTable", Host.View(9, 11), "TempPolicyNumber", Host.View(70, 71), "ParagraphBefore", "", "ParagraphAfter", "" };
+			return Host.Params(items.Concat(more).ToArray());
 		}
 
 		private const string MITemps = "TempAgencyTable|TempSaleChnlBranchTable|TempSalesChannelTable|TempGrouTable.GrouID|TempCustomerTable|TempInsurerTable";

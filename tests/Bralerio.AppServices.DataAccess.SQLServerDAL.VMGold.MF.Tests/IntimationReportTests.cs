@@ -1,4 +1,5 @@
 using System.Data;
+using System.Linq;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;
 using Xunit;
@@ -14,11 +15,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 
 		private static ProcessParameters TransactionIntimationParameters(params object[] more)
 		{
-			ProcessParameters parameters = Host.Params("TempCustomerTable", Host.View(7, 8), "ReportType", 2, "PeriodFrom", "2024-04-01", "PeriodTo", "2024-04-30",
-				"isInvestorWise", 1, "ParagraphBefore", "", "ParagraphAfter", "");
-			for (int i = 0; i < more.Length; i += 2)
-				parameters.Add((string)more[i], more[i + 1]);
-			return parameters;
+			object[] items = { "TempCustomerTable", Host.View(7, 8), "ReportType", 2, "PeriodFrom", "2024-04-01", "PeriodTo", "2024-04-30",
+				"isInvestorWise", 1, "ParagraphBefore", "", "ParagraphAfter", "" };
+			return Host.Params(items.Concat(more).ToArray());
 		}
 
 		[Fact]
@@ -58,11 +57,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 
 		private static ProcessParameters ExpiryParameters(int callByMail, params object[] more)
 		{
-			ProcessParameters parameters = Host.Params("StartDate", "2024-04-01", "EndDate", "2024-04-30", "OrderBy", "Expiry", "TempCustomerTable", Host.View(7, 8),
-				"callByMail", callByMail, "executionType", 3, "intimationType", 4, "isInvestorWise", 1, "TempGroupTable", Host.View(5, 6));
-			for (int i = 0; i < more.Length; i += 2)
-				parameters.Add((string)more[i], more[i + 1]);
-			return parameters;
+			object[] items = { "StartDate", "2024-04-01", "EndDate", "2024-04-30", "OrderBy", "Expiry", "TempCustomerTable", Host.View(7, 8),
+				"callByMail", callByMail, "executionType", 3, "intimationType", 4, "isInvestorWise", 1, "TempGroupTable", Host.View(5, 6) };
+			return Host.Params(items.Concat(more).ToArray());
 		}
 
 		[Fact]
@@ -135,12 +132,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 
 		private static ProcessParameters SIPDueParameters(params object[] more)
 		{
-			ProcessParameters parameters = Host.Params("StartDate", "2024-04-01", "EndDate", "2024-04-30", "ReportType", 2, "TempSipView", Host.View("SIPDetaID", 60, 61),
+			object[] items = { "StartDate", "2024-04-01", "EndDate", "2024-04-30", "ReportType", 2, "TempSipView", Host.View("SIPDetaID", 60, 61),
 				"TempCustomerTable", Host.View(7, 8), "isInvestorWise", 1, "DistID", 12, "FromDate", "2024-03-01", "ToDate", "2024-03-31", "ShowPartialFolioNo", 1,
-				"whereClauseFilter", "Amount > 0", "ParagraphBefore", "", "ParagraphAfter", "");
-			for (int i = 0; i < more.Length; i += 2)
-				parameters.Add((string)more[i], more[i + 1]);
-			return parameters;
+				"whereClauseFilter", "Amount > 0", "ParagraphBefore", "", "ParagraphAfter", "" };
+			return Host.Params(items.Concat(more).ToArray());
 		}
 
 		[Fact]
