@@ -3,22 +3,6 @@ using System.Collections.Generic;
 namespace Bralerio.Shared.Report
 {
 	/// <summary>
-	/// One named value a report host hands to a report; the report may write it back.
-	/// </summary>
-	public class ProcessParameter
-	{
-		public ProcessParameter(string name, object value)
-		{
-			Name = name;
-			Value = value;
-		}
-
-		public string Name { get; private set; }
-
-		public object Value { get; set; }
-	}
-
-	/// <summary>
 	/// The named parameters of one report call.
 	/// </summary>
 	public class ProcessParameters
@@ -27,7 +11,7 @@ namespace Bralerio.Shared.Report
 
 		public void Add(string name, object value)
 		{
-			items[name] = new ProcessParameter(name, value);
+			items[name] = new ProcessParameter { Value = value };
 		}
 
 		public ProcessParameter Item(string name)

@@ -57,8 +57,7 @@ namespace SqlServerStandIn
 
 		public override object ExecuteScalar()
 		{
-			List<DataTable> results = Run();
-			return results.Count > 0 && results[0].Rows.Count > 0 ? results[0].Rows[0][0] : null;
+			throw new NotSupportedException();
 		}
 
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)

@@ -1,5 +1,6 @@
 // Stand-in for SQL Server: a connection over one SQLite connection (its connection string is SQLite's).
 // SQLite's TEMP tables belong to the connection, as SQL Server's #temp tables belong to the session.
+using System;
 using System.Data;
 using System.Data.Common;
 using Microsoft.Data.Sqlite;
@@ -42,7 +43,7 @@ namespace SqlServerStandIn
 
 		public override void ChangeDatabase(string databaseName)
 		{
-			Inner.ChangeDatabase(databaseName);
+			throw new NotSupportedException();
 		}
 
 		protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)

@@ -150,13 +150,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         }
 
         /// <summary>
-        /// (Re)creates #tableName holding each fund's latest NAV dated on or before navDate (only fund fundID when it is not 0).
+        /// Creates #tableName (the caller drops an earlier one) holding each fund's latest NAV dated on or before navDate (only fund fundID when it is not 0).
         /// </summary>
         internal void CreateTempNavUpToTable(System.Data.IDbConnection conn, string tableName, int fundID, string navDate, string tranDate, System.Data.DataView customers)
         {
             string navTable = Bralerio.Shared.VMGold.DBSettings.AppDBName(dataLibrary.DBInUse) + "." + Bralerio.Shared.VMGold.DBSettings.DBObjectOwner + ".UXNavMast";
-
-            new CommonLib(dataLibrary).DropTempTable(conn, tableName);
 
             System.Data.IDbDataParameter[] arrParam = new System.Data.IDbDataParameter[2];
             arrParam[0] = new SqlParameter("@FundID", System.Data.SqlDbType.Int);
