@@ -135,7 +135,8 @@ namespace Bralerio.Shared.DataAccess
 		private static DataTable TakeFirstTable(DataSet dataSet, string tableName)
 		{
 			DataTable dataTable = dataSet.Tables.Count > 0 ? dataSet.Tables[0] : new DataTable();
-			dataSet.Tables.Remove(dataTable);
+			if (dataTable.DataSet == dataSet)
+				dataSet.Tables.Remove(dataTable);
 			if (tableName != null)
 				dataTable.TableName = tableName;
 			return dataTable;

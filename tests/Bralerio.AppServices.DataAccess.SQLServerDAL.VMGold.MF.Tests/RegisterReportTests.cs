@@ -94,6 +94,16 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 		}
 
 		[Fact]
+		public void PortfolioRegisterReturnsItsEmptyTableWhenTheProcedureReturnsNoResultSet()
+		{
+			DataLib dataLib = Host.Seeded("CREATE TABLE Folio (Units INT)", "CREATE PROCEDURE spREPortfolioRegister AS UPDATE Folio SET Units = Units + 1");
+
+			DataSet result = new PortfolioMaster(dataLib).ProcessReportData(Host.Params("TempCustomerTable", Host.View(1, 2), "TempSubBrokerTable", null));
+
+			Assert.Empty(result.Tables["REPortfolioTable"].Rows);
+		}
+
+		[Fact]
 		public void ReversalTransactionsSendsPagingFilterAndPeriod()
 		{
 			DataLib dataLib = Host.Seeded(Host.Echo("spREReversalTransaction", "Page,Size,WhereClause,SortColumn,SortOrder,PeriodFrom,PeriodTo", "TempTranTypeTable"));
