@@ -156,14 +156,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         {
             string navTable = Bralerio.Shared.VMGold.DBSettings.AppDBName(dataLibrary.DBInUse) + "." + Bralerio.Shared.VMGold.DBSettings.DBObjectOwner + ".UXNavMast";
 
-            System.Data.IDbDataParameter[] arrParam = new System.Data.IDbDataParameter[2];
-            arrParam[0] = new SqlParameter("@FundID", System.Data.SqlDbType.Int);
-            arrParam[0].Value = fundID;
-            arrParam[1] = new SqlParameter("@NavDate", System.Data.SqlDbType.VarChar);
-            arrParam[1].Value = navDate;
-
+            // No parameters: SqlClient would run a parameterised text through sp_executesql, which drops the #table it makes.
             dataLibrary.ExecuteNonQuery(conn, System.Data.CommandType.Text, "SELECT n.FundID, n.NavDate, n.Nav INTO #" + tableName + " FROM " + navTable + " n"
-                + " WHERE (@FundID = 0 OR n.FundID = @FundID) AND n.NavDate = (SELECT MAX(m.NavDate) FROM " + navTable + " m WHERE m.FundID = n.FundID AND m.NavDate <= @NavDate)", arrParam);
+                + " WHERE (" + fundID + " = 0 OR n.FundID = " + fundID + ") AND n.NavDate = (SELECT MAX(m.NavDate) FROM " + navTable + " m WHERE m.FundID = n.FundID AND m.NavDate <= '" + navDate + "')", null);
         }
 
     }
