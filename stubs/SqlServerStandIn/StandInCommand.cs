@@ -119,7 +119,7 @@ namespace SqlServerStandIn
 				if (arguments != null)
 					values[declared[i]] = i < arguments.Count ? arguments[i] : null;
 				else
-					values[declared[i]] = index >= 0 && parameters[index].Direction != ParameterDirection.Output ? parameters[index].Value : null;
+					values[declared[i]] = index >= 0 && parameters[index].Direction != ParameterDirection.Output ? Value(parameters[index]) : null;
 			}
 
 			foreach (string statement in SplitOutsideLiterals((string)found[0].Rows[0]["Body"], ';'))
@@ -227,7 +227,7 @@ namespace SqlServerStandIn
 				if (argument.StartsWith("'") || argument.StartsWith("N'"))
 					arguments.Add(argument.Substring(argument.IndexOf('\'') + 1, argument.Length - argument.IndexOf('\'') - 2).Replace("''", "'"));
 				else if (argument.StartsWith("@"))
-					arguments.Add(parameters.IndexOf(argument) >= 0 && parameters[argument].Value != DBNull.Value ? parameters[argument].Value : null);
+					arguments.Add(parameters.IndexOf(argument) >= 0 && parameters[argument].Value != DBNull.Value ? Value(parameters[argument]) : null);
 				else if (argument.Equals("NULL", StringComparison.OrdinalIgnoreCase))
 					arguments.Add(null);
 				else if (Regex.IsMatch(argument, @"^-?\d+$"))
@@ -238,6 +238,24 @@ namespace SqlServerStandIn
 					arguments.Add(argument);
 			}
 			return arguments;
+		}
+
+		/// <summary>A parameter's value as SqlClient sends it: text in a number or bit parameter becomes that number.</summary>
+		private static object Value(DbParameter parameter)
+		{
+			if (!(parameter.Value is string text))
+				return parameter.Value;
+			switch (parameter.DbType)
+			{
+				case DbType.Boolean:
+					return text.Trim() == "1" || text.Trim() != "0" && bool.Parse(text) ? 1L : 0L;
+				case DbType.Byte: case DbType.SByte: case DbType.Int16: case DbType.Int32: case DbType.Int64:
+					return long.Parse(text, CultureInfo.InvariantCulture);
+				case DbType.Decimal: case DbType.Double: case DbType.Single: case DbType.Currency:
+					return double.Parse(text, CultureInfo.InvariantCulture);
+				default:
+					return text;
+			}
 		}
 
 		private static List<string> SplitOutsideLiterals(string text, char separator)

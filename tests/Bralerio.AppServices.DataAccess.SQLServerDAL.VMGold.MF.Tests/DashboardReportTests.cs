@@ -96,14 +96,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 		[Fact]
 		public void CRMGroupDataSendsIsCustomerDeskOnlyWhenItIsOne()
 		{
-			DataLib dataLib = Host.Seeded(Host.Echo("spGroupDataForCRM", "RowFrom,RowTo,SearchValue,IsCustomerDesk"));
+			DataLib dataLib = Host.Seeded("CREATE PROCEDURE spGroupDataForCRM @RowFrom, @RowTo, @SearchValue, @IsCustomerDesk AS SELECT @RowFrom, @RowTo, @SearchValue,"
+				+ " CASE WHEN @IsCustomerDesk = 1 THEN 'desk' ELSE 'all' END");
 			WealthMagicCRMMaster report = new WealthMagicCRMMaster(dataLib);
 
 			DataSet desk = report.ProcessReportData(Host.Params("IsCustomerDesk", 1, "RowFrom", 1, "RowTo", 10, "SearchValue", "Rao"));
 			DataSet other = report.ProcessReportData(Host.Params("IsCustomerDesk", 0, "RowFrom", 5, "RowTo", null, "SearchValue", null));
 
-			Assert.Equal("1|10|Rao|1", Host.Line(desk.Tables[0]));
-			Assert.Equal("5|0||", Host.Line(other.Tables[0]));
+			Assert.Equal("1|10|Rao|desk", Host.Line(desk.Tables[0]));
+			Assert.Equal("5|0||all", Host.Line(other.Tables[0]));
 		}
 	}
 }
