@@ -68,12 +68,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 			DataLib dataLib = Host.Seeded(Host.Echo("spREPolicyRegister", "Agency,Branch,Channel,Groups,Holders,Insurers,Products,StartDate,EndDate,ReportType,Page,Size,PolicyNumbers,Criteria,Statuses,WhereCF",
 				(MITemps + "|TempProductTable|TempPolicyNumber|TempPolicyStatusTable").Split('|')) + "; SELECT 5 AS Total");
 
-			DataSet result = new PolicyRegisterMI(dataLib).ProcessReportData(MIParameters("WhereClause", "Premium > 0", "ReportType", (byte)2,
+			DataSet result = new PolicyRegisterMI(dataLib).ProcessReportData(MIParameters("WhereClause", "Holder = 'D''Souza'", "ReportType", (byte)2,
 				"TempProductTable", Host.View(80, 81), "TempPolicyStatusTable", Host.View(5, 9)));
 
 			Assert.Equal("REPolicyRegisterData", result.DataSetName);
 			Assert.Equal("#TempAgencyTable|#TempSaleChnlBranchTable|#TempSalesChannelTable|#TempGrouTable|#TempCustomerTable|#TempInsurerTable|#TempProductTable|01/Apr/2024|30/Apr/2024"
-				+ "|2|2|20|#TempPolicyNumber|Premium > 0|#TempPolicyStatusTable|Sum > 0|9,11;10,20;3,4;5,6;7,8;40,41;80,81;70,71;5,9", Host.Line(result.Tables["REPolicyRegisterData"]));
+				+ "|2|2|20|#TempPolicyNumber|Holder = 'D''Souza'|#TempPolicyStatusTable|Sum > 0|9,11;10,20;3,4;5,6;7,8;40,41;80,81;70,71;5,9", Host.Line(result.Tables["REPolicyRegisterData"]));
 			Assert.Equal("5", Host.Line(result.Tables["TotalRowCount"]));
 		}
 
@@ -83,11 +83,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 			DataLib dataLib = Host.Seeded(Host.Echo("spREPremiumDepositRegister", "Agency,Branch,Channel,Groups,Holders,Insurers,StartDate,EndDate,PolicyNumbers,Page,Size,OrderBy,WhereCF",
 				(MITemps + "|TempPolicyNumber").Split('|')) + "; SELECT 1 AS Total");
 
-			DataSet result = new PremiumDepositRegisterMI(dataLib).ProcessReportData(MIParameters("OrderByClause", "DueDate"));
+			DataSet result = new PremiumDepositRegisterMI(dataLib).ProcessReportData(MIParameters("OrderByClause", "DueDate", "WhereClauseCF", "Holder = 'D''Souza'"));
 
 			Assert.Equal("REPremiumDepositRegisterDataSet", result.DataSetName);
 			Assert.Equal("#TempAgencyTable|#TempSaleChnlBranchTable|#TempSalesChannelTable|#TempGrouTable|#TempCustomerTable|#TempInsurerTable|01/Apr/2024|30/Apr/2024|#TempPolicyNumber"
-				+ "|2|20|DueDate|Sum > 0|9,11;10,20;3,4;5,6;7,8;40,41;70,71", Host.Line(result.Tables["REPremiumDepositRegisterData"]));
+				+ "|2|20|DueDate|Holder = 'D''Souza'|9,11;10,20;3,4;5,6;7,8;40,41;70,71", Host.Line(result.Tables["REPremiumDepositRegisterData"]));
 			Assert.Equal("1", Host.Line(result.Tables["TotalRowCount"]));
 		}
 
@@ -142,13 +142,13 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 		{
 			DataLib dataLib = Host.Seeded(Letters, Host.Echo("spREAnnuityStatement", "Agency,Branch,Channel,Groups,Holders,Insurers,AnnuityNumbers,StartDate,EndDate,FromDashBoard,Page,Size,WhereCF",
 				(MITemps + "|TempPolicyNumber").Split('|')) + "; SELECT 4 AS Total");
-			ProcessParameters parameters = MIParameters("CallFromDashBoard", "true", "IsIntimation", true);
+			ProcessParameters parameters = MIParameters("CallFromDashBoard", "true", "IsIntimation", true, "WhereClauseCF", "Holder = 'D''Souza'");
 
 			DataSet result = new AnnuityStatementMI(dataLib).ProcessReportData(parameters);
 
 			Assert.Equal("REAnnuityStatementDataSet", result.DataSetName);
 			Assert.Equal("#TempAgencyTable|#TempSaleChnlBranchTable|#TempSalesChannelTable|#TempGrouTable|#TempCustomerTable|#TempInsurerTable|#TempPolicyNumber|01/Apr/2024|30/Apr/2024"
-				+ "|True|2|20|Sum > 0|9,11;10,20;3,4;5,6;7,8;40,41;70,71", Host.Line(result.Tables["REAnnuityStatementData"]));
+				+ "|True|2|20|Holder = 'D''Souza'|9,11;10,20;3,4;5,6;7,8;40,41;70,71", Host.Line(result.Tables["REAnnuityStatementData"]));
 			Assert.Equal("4", Host.Line(result.Tables["TotalRowCount"]));
 			Assert.Equal("Your annuity|Regards", parameters.Item("ParagraphBefore").Value + "|" + parameters.Item("ParagraphAfter").Value);
 		}

@@ -167,8 +167,17 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				}
 				int intReportType;
 				intReportType = (byte)reportType;
-				whereClause = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREPolicyRegister '" + agencyIDs + "','" + salesChannelBranchIDs + "','" + salesChannelIDs + "','" + grouIDs + "','" + pholderIDs + "','" + insurerIDs + "','" + productIDs + "','" + startDate + "','" + endDate + "'," + intReportType + "," + pageNumber + "," + pagesize + ",'" + polinumber + "','" + criteriaClause + "','" + policystatusID + "','" + whereClauseCF + "'";
-                dataSet = dataLibrary.ExecuteDataset(connPaymaster, CommandType.Text, whereClause);
+				whereClause = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREPolicyRegister '" + agencyIDs + "','" + salesChannelBranchIDs + "','" + salesChannelIDs + "','" + grouIDs + "','" + pholderIDs + "','" + insurerIDs + "','" + productIDs + "',@startDate,@endDate," + intReportType + "," + pageNumber + "," + pagesize + ",'" + polinumber + "',@criteriaClause,'" + policystatusID + "',@whereClauseCF";
+				IDbDataParameter[] sqlParam = new IDbDataParameter[4];
+				sqlParam[0] = new SqlParameter("@startDate", SqlDbType.VarChar);
+				sqlParam[0].Value = startDate;
+				sqlParam[1] = new SqlParameter("@endDate", SqlDbType.VarChar);
+				sqlParam[1].Value = endDate;
+				sqlParam[2] = new SqlParameter("@criteriaClause", SqlDbType.VarChar);
+				sqlParam[2].Value = criteriaClause;
+				sqlParam[3] = new SqlParameter("@whereClauseCF", SqlDbType.VarChar);
+				sqlParam[3].Value = whereClauseCF;
+                dataSet = dataLibrary.ExecuteDataset(connPaymaster, CommandType.Text, whereClause, sqlParam);
 				dataSet.DataSetName="REPolicyRegisterData";
 				if(dataSet.Tables.Count>0)
 				{

@@ -140,8 +140,17 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					endDate=Convert.ToDateTime(endDate).ToString("dd/MMM/yyyy");
 				}
                 
-				whereClause="EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREPremiumDepositRegister '" + agencyIDs + "','" + salesChannelBranchIDs + "','" + salesChannelIDs + "','" + grouIDs + "','" + pholderIDs + "','" + insurerIDs + "','" + startDate + "','" + endDate + "','" + polinumber + "'," + pageNumber + "," + pagesize + ",'" + orderByClause + "','" + whereClauseCF + "'";
-                dataSet = dataLibrary.ExecuteDataset(connPaymaster, CommandType.Text, whereClause);
+				whereClause="EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREPremiumDepositRegister '" + agencyIDs + "','" + salesChannelBranchIDs + "','" + salesChannelIDs + "','" + grouIDs + "','" + pholderIDs + "','" + insurerIDs + "',@startDate,@endDate,'" + polinumber + "'," + pageNumber + "," + pagesize + ",@orderByClause,@whereClauseCF";
+				IDbDataParameter[] sqlParam = new IDbDataParameter[4];
+				sqlParam[0] = new SqlParameter("@startDate", SqlDbType.VarChar);
+				sqlParam[0].Value = startDate;
+				sqlParam[1] = new SqlParameter("@endDate", SqlDbType.VarChar);
+				sqlParam[1].Value = endDate;
+				sqlParam[2] = new SqlParameter("@orderByClause", SqlDbType.VarChar);
+				sqlParam[2].Value = orderByClause;
+				sqlParam[3] = new SqlParameter("@whereClauseCF", SqlDbType.VarChar);
+				sqlParam[3].Value = whereClauseCF;
+                dataSet = dataLibrary.ExecuteDataset(connPaymaster, CommandType.Text, whereClause, sqlParam);
 				dataSet.DataSetName="REPremiumDepositRegisterDataSet";
 				if(dataSet.Tables.Count>0)
 				{

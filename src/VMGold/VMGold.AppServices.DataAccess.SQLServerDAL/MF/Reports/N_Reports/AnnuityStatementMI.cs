@@ -143,12 +143,18 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                 strSqlCommand = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREAnnuityStatement " +
                     "'" + strTempAgency + "','" + strBranchTemp + "','" + strSaleTemp + "','" + strCreatedTempCustGroup + "','" + strCreatedTempPolHolder + "'" +
-                    ",'" + strInsurerTemp + "','" + strTempAnnuityNumber + "','" + strTranStartDate + "'" +
-                    ",'" + strTranEndDate + "'," + computationDateChanges.ToString() + "," + currentPage + "," + pageSize + ",'" +
-                                 strWHereCondition + "'";
+                    ",'" + strInsurerTemp + "','" + strTempAnnuityNumber + "',@StartDate" +
+                    ",@EndDate," + computationDateChanges.ToString() + "," + currentPage + "," + pageSize + ",@WhereClauseCF";
+                IDbDataParameter[] parameters = new IDbDataParameter[3];
+                parameters[0] = new SqlParameter("@StartDate", SqlDbType.VarChar);
+                parameters[0].Value = strTranStartDate;
+                parameters[1] = new SqlParameter("@EndDate", SqlDbType.VarChar);
+                parameters[1].Value = strTranEndDate;
+                parameters[2] = new SqlParameter("@WhereClauseCF", SqlDbType.VarChar);
+                parameters[2].Value = strWHereCondition;
 
                 reportDataSet = dataLibrary.ExecuteDataset(
-                    connection, CommandType.Text, strSqlCommand.ToString());
+                    connection, CommandType.Text, strSqlCommand.ToString(), parameters);
 
                 reportDataSet.DataSetName = "REAnnuityStatementDataSet";
                 if (reportDataSet.Tables.Count > 0)
