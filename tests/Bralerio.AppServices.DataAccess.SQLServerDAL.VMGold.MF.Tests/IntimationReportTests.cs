@@ -124,10 +124,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 			DataLib dataLib = Host.Seeded(Host.Echo("spRESTPExpiry", "StartDate,EndDate,OrderBy,CallByMail,ExecutionType,IntimationType,InvestorWise,CustType",
 				"TempGroupTable", "TempCustomer", "TempStpTable"));
 
-			DataSet result = new STPExpiryMaster(dataLib).ProcessReportData(ExpiryParameters(1, "TempStpTable", Host.View(50, 51), "Where", "Minor"));
+			DataSet result = new STPExpiryMaster(dataLib).ProcessReportData(ExpiryParameters(1, "TempStpTable", Host.View(50, 51), "Where", "Holder = 'D''Souza'"));
 
 			Assert.Equal("RESTPExpiryTable", result.DataSetName);
-			Assert.Equal("2024-04-01|2024-04-30|Expiry|1|3|4|1|Minor|5,6;7,8;50,51", Host.Line(result.Tables["RESTPExpiryTable"]));
+			Assert.Equal("2024-04-01|2024-04-30|Expiry|1|3|4|1|Holder = 'D''Souza'|5,6;7,8;50,51", Host.Line(result.Tables["RESTPExpiryTable"]));
 		}
 
 		private static ProcessParameters SIPDueParameters(params object[] more)

@@ -58,11 +58,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 if (processParameters.Item("Where") != null)
                 {
                     str_EWhere = processParameters.Item("Where").Value.ToString();
-                    str_EWhere = "'" + str_EWhere + "'";
                 }
                 else
                 {
-                    str_EWhere = "''";
+                    str_EWhere = "";
                 }
 
                 viewStp = (System.Data.DataView)processParameters.Item("TempStpTable").Value;
@@ -113,15 +112,17 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                 strSQL = "EXECUTE " + Bralerio.Shared.VMGold.DBSettings.AppDBName(dataLibrary.DBInUse) + "." + Bralerio.Shared.VMGold.DBSettings.DBObjectOwner + ".spRESTPExpiry @StartDate, @EndDate, @OrderBy,"
                     + callByMail + "," + executionType + "," + intimationType + "," + isInvestorWise + ","
-                    + str_EWhere;
+                    + "@Where";
 
-                System.Data.IDbDataParameter[] arrParam = new System.Data.IDbDataParameter[3];
+                System.Data.IDbDataParameter[] arrParam = new System.Data.IDbDataParameter[4];
                 arrParam[0] = new System.Data.SqlClient.SqlParameter("@StartDate", System.Data.SqlDbType.VarChar);
                 arrParam[0].Value = StartDate;
                 arrParam[1] = new System.Data.SqlClient.SqlParameter("@EndDate", System.Data.SqlDbType.VarChar);
                 arrParam[1].Value = EndDate;
                 arrParam[2] = new System.Data.SqlClient.SqlParameter("@OrderBy", System.Data.SqlDbType.VarChar);
                 arrParam[2].Value = orderBy;
+                arrParam[3] = new System.Data.SqlClient.SqlParameter("@Where", System.Data.SqlDbType.VarChar);
+                arrParam[3].Value = str_EWhere;
 
                 reportDataSet = dataLibrary.ExecuteDataset(cnTransaction, System.Data.CommandType.Text, strSQL, arrParam);
                 reportDataSet.DataSetName = "RESTPExpiryTable";
