@@ -29,16 +29,16 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 				+ "SELECT (SELECT COUNT(*) FROM UXAUMImport) AS Imported, @misMatch, @pageSize, @page, @tolerance, @filter, @distID, @sortColumn, @sortOrder, @zero, @wmOnly, @dateType, @reprocess, @export");
 
 			DataSet result = new AumMaster(dataLib).ProcessReportData(Host.Params("IsAUMComp", true, "IsFoliMisMatch", 1, "CurrentPage", 2, "PageSize", 25, "Tolerance", 5,
-				"filtCondition", "AMC = 3", "DistID", 12, "sortColumn", "Folio", "SortOrder", "DESC", "showWMFolioOnly", 1, "ComparisonDateType", 2, "ReprocessData", 0, "IsExport", 1));
+				"filtCondition", "Holder = 'D''Souza'", "DistID", 12, "sortColumn", "Folio", "SortOrder", "DESC", "showWMFolioOnly", 1, "ComparisonDateType", 2, "ReprocessData", 0, "IsExport", 1));
 
-			Assert.Equal("1|1|25|2|5|AMC = 3|12|Folio|DESC|0|1|2|0|1", Host.Line(result.Tables[0]));
+			Assert.Equal("1|1|25|2|5|Holder = 'D''Souza'|12|Folio|DESC|0|1|2|0|1", Host.Line(result.Tables[0]));
 		}
 
 		private static ProcessParameters AumParameters(params object[] more)
 		{
 			object[] items = { "ISDPA", null, "TempCustomerTable", Host.View(7, 8), "TempFundTable", Host.View(1, 2), "TempSalesChannelTable", Host.View(3, 4),
 				"TempBranchTable", Host.View(10, 20), "TempDistributorTable", Host.View(5, 6), "TranDateUpTo", "Null", "CurrentPage", 1, "PageSize", 20, "ISPaging", 1,
-				"OrderBy", "Fund", "WhereClause", "Units > 0" };
+				"OrderBy", "Fund", "WhereClause", "Holder = 'D''Souza'" };
 			return Host.Params(items.Concat(more).ToArray());
 		}
 
@@ -53,7 +53,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 
 			DataSet result = new AumMaster(dataLib).ProcessReportData(AumParameters("NavDateUpTo", "2024-03-31"));
 
-			Assert.Equal("1|2024-03-29|11|1|20|1|Fund|1/2/1900|2024-03-31|Units > 0/2|2024-03-27|20|1|20|1|Fund|1/2/1900|2024-03-31|Units > 0",
+			Assert.Equal("1|2024-03-29|11|1|20|1|Fund|1/2/1900|2024-03-31|Holder = 'D''Souza'/2|2024-03-27|20|1|20|1|Fund|1/2/1900|2024-03-31|Holder = 'D''Souza'",
 				Host.Line(result.Tables["REAUMData"]));
 		}
 

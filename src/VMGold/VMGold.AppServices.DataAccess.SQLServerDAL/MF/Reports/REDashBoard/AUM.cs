@@ -107,10 +107,13 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                         IsExport = Convert.ToInt16(processParameters.Item("IsExport").Value);
 
                     sqlText = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREAUMCompPaging " +
-                               IsFoliMisMatch + "," + pageSize.ToString() + "," + currentPage.ToString() + "," + Tolerance + ",'" + filtCondition + "'," + DistID +
+                               IsFoliMisMatch + "," + pageSize.ToString() + "," + currentPage.ToString() + "," + Tolerance + ",@filtCondition," + DistID +
                                ",'" + QuoteSafe(SortColumn) + "','" + QuoteSafe(SortOrder) + "'," + "0,"+ showWMFolioOnly+ "," + ComparisonDateType + "," + ReprocessData + "," + IsExport + "";
 
-                    reportDataSet = dataLibrary.ExecuteDataset(connection, CommandType.Text, sqlText);
+                    parameters = new IDbDataParameter[1];
+                    parameters[0] = new SqlParameter("@filtCondition", SqlDbType.VarChar);
+                    parameters[0].Value = filtCondition;
+                    reportDataSet = dataLibrary.ExecuteDataset(connection, CommandType.Text, sqlText, parameters);
 
                 }
                 else
@@ -218,8 +221,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                         else
                         {
                             sqlText = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREAUMPaging " +
-                                currentPage.ToString() + "," + pageSize.ToString() + "," + pageNo.ToString() + ",'" + QuoteSafe(orderBy) + "','" + QuoteSafe(tranDate) + "','" + QuoteSafe(navDate) + "','" + whereClause + "'";
-                            reportDataSet = dataLibrary.ExecuteDataset(connection, CommandType.Text, sqlText);
+                                currentPage.ToString() + "," + pageSize.ToString() + "," + pageNo.ToString() + ",'" + QuoteSafe(orderBy) + "','" + QuoteSafe(tranDate) + "','" + QuoteSafe(navDate) + "',@whereClause";
+                            parameters = new IDbDataParameter[1];
+                            parameters[0] = new SqlParameter("@whereClause", SqlDbType.VarChar);
+                            parameters[0].Value = whereClause;
+                            reportDataSet = dataLibrary.ExecuteDataset(connection, CommandType.Text, sqlText, parameters);
                             reportDataSet.Tables[0].TableName = "REAUMData";
                         }
                     }
