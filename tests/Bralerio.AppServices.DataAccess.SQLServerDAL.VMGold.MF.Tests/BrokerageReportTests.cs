@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 {
-	/// <summary>Jobs 9-13 and 38: upfront brokerage earnings, outstanding, payable and receivable; the commission payable statement.</summary>
+	/// <summary>Upfront brokerage earnings, outstanding, payable and receivable; the commission payable statement.</summary>
 	public class BrokerageReportTests
 	{
 		private static ProcessParameters EarningsParameters(params object[] more)

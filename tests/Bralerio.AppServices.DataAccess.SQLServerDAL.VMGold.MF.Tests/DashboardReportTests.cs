@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 {
-	/// <summary>Jobs 25-28: the RE dashboard's AUM growth, AUM, broker change and CRM group data.</summary>
+	/// <summary>The RE dashboard's AUM growth, AUM, broker change and CRM group data.</summary>
 	public class DashboardReportTests
 	{
 		[Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 {
-	/// <summary>Jobs 50-55: incentive compensation payables, scheme success or failure, and the SQLDALCommon calls behind them.</summary>
+	/// <summary>Incentive compensation payables, scheme success or failure, and the SQLDALCommon calls behind them.</summary>
 	public class IncentiveReportTests
 	{
 		private const string Payables = "CREATE PROCEDURE spREIncentiveCompPayables AS SELECT group_concat(LookUpID) AS Schemes FROM #TempScheme; SELECT group_concat(LookUpID) AS Channels FROM #TempSalesChannel";

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 {
-	/// <summary>Jobs 42-48: the life insurance (MI) reports.</summary>
+	/// <summary>The life insurance (MI) reports.</summary>
 	public class InsuranceReportTests
 	{
 		private const string Letters = "CREATE TABLE UXIntiMast (IntiID INT, Type TEXT, Introduction TEXT, Conclusion TEXT); INSERT INTO UXIntiMast VALUES "

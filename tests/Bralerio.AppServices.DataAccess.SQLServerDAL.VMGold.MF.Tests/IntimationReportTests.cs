@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 {
-	/// <summary>Jobs 8 and 14-18: intimation letters and expiry lists.</summary>
+	/// <summary>Intimation letters and expiry lists.</summary>
 	public class IntimationReportTests
 	{
 		private const string IntimationLetter = "CREATE PROCEDURE spRETransactionIntimation @reportType, @periodFrom, @periodTo, @paraBefo, @paraAfte, @isInvestorWise AS "

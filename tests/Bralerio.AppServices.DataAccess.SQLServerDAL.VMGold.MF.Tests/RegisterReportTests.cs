@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 {
-	/// <summary>Jobs 1-7: the register reports that pass their temp tables' names to the procedure.</summary>
+	/// <summary>The register reports that pass their temp tables' names to the procedure.</summary>
 	public class RegisterReportTests
 	{
 		[Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 {
-	/// <summary>Jobs 19-24: SIP outstanding, business, reconciliation, transactions and active STPs.</summary>
+	/// <summary>SIP outstanding, business, reconciliation, transactions and active STPs.</summary>
 	public class SIPReportTests
 	{
 		[Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 {
-	/// <summary>Jobs 29, 39-41 and 49: SEBI compliance, exceptions, FD/RD maturities, business growth and RD instalments.</summary>
+	/// <summary>SEBI compliance, exceptions, FD/RD maturities, business growth and RD instalments.</summary>
 	public class ServiceReportTests
 	{
 		[Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 {
-	/// <summary>Jobs 30-37: trail commission, its earnings and the trail payable statement.</summary>
+	/// <summary>Trail commission, its earnings and the trail payable statement.</summary>
 	public class TrailCommissionTests
 	{
 		[Fact]
