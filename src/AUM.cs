@@ -214,7 +214,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                         if (FundCateID != 0)
                         {
                             sqlText = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREAUMPaging " +
-                                currentPage.ToString() + "," + pageSize.ToString() + "," + pageNo.ToString() + ",'" + QuoteSafe(orderBy) + "','" + QuoteSafe(tranDate) + "','" + QuoteSafe(navDate) + "'," + FundCateID + "" ?? "";
+                                currentPage.ToString() + "," + pageSize.ToString() + "," + pageNo.ToString() + ",'" + QuoteSafe(orderBy) + "','" + QuoteSafe(tranDate) + "','" + QuoteSafe(navDate) + "'," + FundCateID;
                             reportDataSet = dataLibrary.ExecuteDataset(connection, CommandType.Text, sqlText);
                             reportDataSet.Tables[0].TableName = "REAUMData";
                         }

@@ -154,7 +154,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 parameters[2].Value = strWHereCondition;
 
                 reportDataSet = dataLibrary.ExecuteDataset(
-                    connection, CommandType.Text, strSqlCommand.ToString(), parameters);
+                    connection, CommandType.Text, strSqlCommand, parameters);
 
                 reportDataSet.DataSetName = "REAnnuityStatementDataSet";
                 if (reportDataSet.Tables.Count > 0)

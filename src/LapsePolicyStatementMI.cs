@@ -93,7 +93,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                 selectCommandText = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spRELapsedPolicy '" + grouIDs + "','" + pholderIDs + "'";
 
-                dtLapsePolicicies = dataLibrary.GetDataTable(connLautus, selectCommandText.ToString(), "RELapsePolicyData");
+                dtLapsePolicicies = dataLibrary.GetDataTable(connLautus, selectCommandText, "RELapsePolicyData");
 
                 dataSet = new DataSet("RELapsePolicyDataSet");
 				dataSet.Tables.Add(dtLapsePolicicies);
@@ -103,7 +103,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 selectCommandText = selectCommandText + " FROM  " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".UXPoliPremSche PS INNER JOIN " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".vwPolicyDetails P ON ";
                 selectCommandText = selectCommandText + "PS.DueDate=P.FupDate AND PS.PoliKey = P.PoliKey";
 
-                DataTable dtPremiumSchedule = dataLibrary.GetDataTable(connLautus, selectCommandText.ToString(), "PremiumSchedule");
+                DataTable dtPremiumSchedule = dataLibrary.GetDataTable(connLautus, selectCommandText, "PremiumSchedule");
 				dataSet.Tables.Add(dtPremiumSchedule);
                 
             }

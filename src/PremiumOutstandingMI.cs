@@ -212,7 +212,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					+"," + intPageNumber +","+intPageSize+","+ intInsureId +"," + intType+",'"+strWhereClauseCF.Replace("'", "''")+"'";
 					
 				ds = new DataSet("REPremOutstandingDataSet");
-				ds = dataLibrary.ExecuteDataset(connection, CommandType.Text, strMailTemp.ToString());
+				ds = dataLibrary.ExecuteDataset(connection, CommandType.Text, strMailTemp);
 				
 				//PremiumSchedule
 				strMailTemp="EXECUTE "+DBSettings.AppDBName(dataLibrary.DBInUse)+"."+DBSettings.DBObjectOwner+".spREPremiumOutstandingPremSche '" 	
@@ -225,7 +225,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					+strFromDate +"','"	
 					+strToDate +"'";
 				
-				dt = dataLibrary.GetDataTable(connection,strMailTemp.ToString(), "PremiumSchedule");
+				dt = dataLibrary.GetDataTable(connection,strMailTemp, "PremiumSchedule");
 				
 				ds.Tables.Add(dt);
 				if (ds.Tables.Count>0)

@@ -40,7 +40,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				dvCust			=	(DataView)processParameters.Item("TempCustomerTable").Value;
 				dvAgency		=	(DataView)processParameters.Item("TempAgencyTable").Value;
 				dvScheme		=	(DataView)processParameters.Item("TempFundTable").Value;
-				strOrderBy		=	((object)(processParameters.Item("OrderBy").Value)).ToString();
+				strOrderBy		=	processParameters.Item("OrderBy").Value.ToString();
 
 				if(dvBranch != null && dvBranch.Count != 0)
 				{

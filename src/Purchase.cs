@@ -42,10 +42,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				dvCust			=	(DataView)processParameters.Item("TempCustomerTable").Value;
 				dvAgency		=	(DataView)processParameters.Item("TempAgencyTable").Value;
 				dvScheme		=	(DataView)processParameters.Item("TempSchemeTable").Value;
-				strStartDate	=	((object)(processParameters.Item("StartDate").Value)).ToString();
-				strEndDate		=	((object)(processParameters.Item("EndDate").Value)).ToString();
-				strOrderBy		=	((object)(processParameters.Item("OrderBy").Value)).ToString();
-				strAMC			=	((object)(processParameters.Item("AMC").Value)).ToString();
+				strStartDate	=	processParameters.Item("StartDate").Value.ToString();
+				strEndDate		=	processParameters.Item("EndDate").Value.ToString();
+				strOrderBy		=	processParameters.Item("OrderBy").Value.ToString();
+				strAMC			=	processParameters.Item("AMC").Value.ToString();
 
                 if (dvTran != null && dvTran.Count != 0)
                 {

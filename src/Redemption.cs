@@ -69,9 +69,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				dvAgency		=	(DataView)processParameters.Item("TempAgencyTable").Value;
 				dvCust			=	(DataView)processParameters.Item("TempCustomerTable").Value;
 				dvScheme		=	(DataView)processParameters.Item("TempFundTable").Value;
-				strStartDate	=	((object)(processParameters.Item("StartDate").Value)).ToString();
-				strEndDate		=	((object)(processParameters.Item("EndDate").Value)).ToString();
-				strOrderBy		=	((object)(processParameters.Item("OrderBy").Value)).ToString();
+				strStartDate	=	processParameters.Item("StartDate").Value.ToString();
+				strEndDate		=	processParameters.Item("EndDate").Value.ToString();
+				strOrderBy		=	processParameters.Item("OrderBy").Value.ToString();
 
 				if(dvTran != null && dvTran.Count != 0)
 				{

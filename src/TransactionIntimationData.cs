@@ -32,7 +32,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		/// <param name="processParameters">ProcessParameters containing all the parameters required to execute the data layer operations.</param>
 		internal DataSet ProcessReportData(ProcessParameters processParameters)
 		{
-			Byte reportType=Convert.ToByte(0);
+			Byte reportType=0;
 			string periodFrom=""; 
 			string periodTo=""; 
 			DataView tempCustomerTable;
