@@ -50,7 +50,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			string startDate="", endDate="", agencyIDs="", salesChannelBranchIDs="", salesChannelIDs="", grouIDs="", pholderIDs="", insurerIDs="", productIDs="",policystatusID="";
 			int pageNumber=0,pagesize=0;			
 			
-			string whereClause="";
+			string sqlText="";
 			string polinumber = string.Empty;
 			string whereClauseCF = string.Empty;
             string criteriaClause = string.Empty;
@@ -167,7 +167,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				}
 				int intReportType;
 				intReportType = (byte)reportType;
-				whereClause = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREPolicyRegister '" + agencyIDs + "','" + salesChannelBranchIDs + "','" + salesChannelIDs + "','" + grouIDs + "','" + pholderIDs + "','" + insurerIDs + "','" + productIDs + "',@startDate,@endDate," + intReportType + "," + pageNumber + "," + pagesize + ",'" + polinumber + "',@criteriaClause,'" + policystatusID + "',@whereClauseCF";
+				sqlText = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREPolicyRegister '" + agencyIDs + "','" + salesChannelBranchIDs + "','" + salesChannelIDs + "','" + grouIDs + "','" + pholderIDs + "','" + insurerIDs + "','" + productIDs + "',@startDate,@endDate," + intReportType + "," + pageNumber + "," + pagesize + ",'" + polinumber + "',@criteriaClause,'" + policystatusID + "',@whereClauseCF";
 				IDbDataParameter[] sqlParam = new IDbDataParameter[4];
 				sqlParam[0] = new SqlParameter("@startDate", SqlDbType.VarChar);
 				sqlParam[0].Value = startDate;
@@ -177,7 +177,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				sqlParam[2].Value = criteriaClause;
 				sqlParam[3] = new SqlParameter("@whereClauseCF", SqlDbType.VarChar);
 				sqlParam[3].Value = whereClauseCF;
-                dataSet = dataLibrary.ExecuteDataset(connPaymaster, CommandType.Text, whereClause, sqlParam);
+                dataSet = dataLibrary.ExecuteDataset(connPaymaster, CommandType.Text, sqlText, sqlParam);
 				dataSet.DataSetName="REPolicyRegisterData";
 				if(dataSet.Tables.Count>0)
 				{
@@ -196,7 +196,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			finally
 			{
 				commonLibSQLDAL=null;
-				whereClause=null;
+				sqlText=null;
 				dvConGroups=null;
 				dvPolicyHolders=null;
 				dvInsurers=null;

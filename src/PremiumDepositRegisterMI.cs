@@ -44,7 +44,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			string startDate="", endDate="", agencyIDs="", salesChannelBranchIDs="", salesChannelIDs="", grouIDs="", pholderIDs="", insurerIDs="";
 			int pageNumber=0,pagesize=0;			
 			
-			string whereClause="";
+			string sqlText="";
 			string polinumber = string.Empty;
 
 			IDbConnection connPaymaster = null;
@@ -140,7 +140,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					endDate=Convert.ToDateTime(endDate).ToString("dd/MMM/yyyy");
 				}
                 
-				whereClause="EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREPremiumDepositRegister '" + agencyIDs + "','" + salesChannelBranchIDs + "','" + salesChannelIDs + "','" + grouIDs + "','" + pholderIDs + "','" + insurerIDs + "',@startDate,@endDate,'" + polinumber + "'," + pageNumber + "," + pagesize + ",@orderByClause,@whereClauseCF";
+				sqlText="EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREPremiumDepositRegister '" + agencyIDs + "','" + salesChannelBranchIDs + "','" + salesChannelIDs + "','" + grouIDs + "','" + pholderIDs + "','" + insurerIDs + "',@startDate,@endDate,'" + polinumber + "'," + pageNumber + "," + pagesize + ",@orderByClause,@whereClauseCF";
 				IDbDataParameter[] sqlParam = new IDbDataParameter[4];
 				sqlParam[0] = new SqlParameter("@startDate", SqlDbType.VarChar);
 				sqlParam[0].Value = startDate;
@@ -150,7 +150,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				sqlParam[2].Value = orderByClause;
 				sqlParam[3] = new SqlParameter("@whereClauseCF", SqlDbType.VarChar);
 				sqlParam[3].Value = whereClauseCF;
-                dataSet = dataLibrary.ExecuteDataset(connPaymaster, CommandType.Text, whereClause, sqlParam);
+                dataSet = dataLibrary.ExecuteDataset(connPaymaster, CommandType.Text, sqlText, sqlParam);
 				dataSet.DataSetName="REPremiumDepositRegisterDataSet";
 				if(dataSet.Tables.Count>0)
 				{

@@ -47,7 +47,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			string strParagraphBefore = ""; 
 			string strParagraphAfter = ""; 
 			string strPolicyNo = string.Empty;
-			string strMailTemp="";
+			string strSql="";
 			bool blnPolStatus = false;
 			bool blnIncludeRecord = false;
 			bool blnIncludeLapsed=false;
@@ -215,7 +215,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					strPolStatusId+=",4";
 				}
 
-                strMailTemp = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREPremiumDue '" 	
+                strSql = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREPremiumDue '" 	
 					+tempCustomerGroup +"','"		
 					+tempSaleChnl +"','"  
 					+tempBranch +"','"  
@@ -229,7 +229,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					+blnPolStatus.ToString()
                     + "," + intPageNumber + "," + intPageSize + ",'" + strWhereClauseCF.Replace("'", "''") + "','" + txtMonthlyMode + "'";
 				
-				ds = dataLibrary.ExecuteDataset(connection, CommandType.Text, strMailTemp);
+				ds = dataLibrary.ExecuteDataset(connection, CommandType.Text, strSql);
 				ds.DataSetName = "REPremDueDataSet";
 				if (ds.Tables.Count>0)
 				{
@@ -255,7 +255,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				tempGrouTable = null;
 				tempPolicyHolder = null;
 				tempInsurerTable = null;
-				strMailTemp = null;
+				strSql = null;
 			}
 			return ds;
 		}

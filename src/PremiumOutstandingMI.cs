@@ -35,7 +35,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			DataView tempPolicyStatus = null;
 			DataView tempPolicyHolder = null;
 			DataView tempPolicyNo = null;
-			string strMailTemp = "";
+			string strSql = "";
 			string strPolStatusId = "";
 			string  tempCustomerGroup = "";
 			string tempGroupOrCustomer = "";
@@ -197,7 +197,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					strPolStatusId+=",4";
 				}
 				
-				strMailTemp = "EXECUTE "+DBSettings.AppDBName(dataLibrary.DBInUse)+"."+DBSettings.DBObjectOwner+".spREPremiumOutstanding '" 	
+				strSql = "EXECUTE "+DBSettings.AppDBName(dataLibrary.DBInUse)+"."+DBSettings.DBObjectOwner+".spREPremiumOutstanding '" 	
 					+tempCustomerGroup +"','"		
 					+tempSaleChnl +"','"  
 					+tempBranch +"','"  
@@ -212,10 +212,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					+"," + intPageNumber +","+intPageSize+","+ intInsureId +"," + intType+",'"+strWhereClauseCF.Replace("'", "''")+"'";
 					
 				ds = new DataSet("REPremOutstandingDataSet");
-				ds = dataLibrary.ExecuteDataset(connection, CommandType.Text, strMailTemp);
+				ds = dataLibrary.ExecuteDataset(connection, CommandType.Text, strSql);
 				
 				//PremiumSchedule
-				strMailTemp="EXECUTE "+DBSettings.AppDBName(dataLibrary.DBInUse)+"."+DBSettings.DBObjectOwner+".spREPremiumOutstandingPremSche '" 	
+				strSql="EXECUTE "+DBSettings.AppDBName(dataLibrary.DBInUse)+"."+DBSettings.DBObjectOwner+".spREPremiumOutstandingPremSche '" 	
 					+tempCustomerGroup +"','"		
 					+tempSaleChnl +"','"  
 					+tempBranch +"','"  
@@ -225,7 +225,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					+strFromDate +"','"	
 					+strToDate +"'";
 				
-				dt = dataLibrary.GetDataTable(connection,strMailTemp, "PremiumSchedule");
+				dt = dataLibrary.GetDataTable(connection,strSql, "PremiumSchedule");
 				
 				ds.Tables.Add(dt);
 				if (ds.Tables.Count>0)
@@ -252,7 +252,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				tempGrouTable = null;
 				tempPolicyHolder = null;
 				tempInsurerTable = null;
-				strMailTemp = null;
+				strSql = null;
 			}
 			return ds;
 		}

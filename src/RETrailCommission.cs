@@ -169,7 +169,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             DataView dvPrincipalBrokerTemp = null;
             DataView dvFundClassTemp = null;
             DataView dvCustomerViewTemp = null;
-            string strDate = "";
+            string strExec = "";
             string strStartDate = "";
             string strEndDate = "";
             string strOrderBy = "";
@@ -252,8 +252,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 {
                     commonLib.DropTempTable(conn, "TempCustomer");
                 }
-                strDate = "EXECUTE " + DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spRETrailCommission'" + strStartDate.Replace("'", "''") + "','" + strEndDate.Replace("'", "''") + "'";
-                table = dataLibrary.GetDataTable(conn, strDate, "RETrailCommissionTable");
+                strExec = "EXECUTE " + DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spRETrailCommission'" + strStartDate.Replace("'", "''") + "','" + strEndDate.Replace("'", "''") + "'";
+                table = dataLibrary.GetDataTable(conn, strExec, "RETrailCommissionTable");
                 dataSet = new DataSet("RETrailCommissionDataset");
                 dataSet.Tables.Add(table);
                 return dataSet;
@@ -274,7 +274,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             finally
             {
                 commonLib = null;
-                strDate = null;
+                strExec = null;
             }
         }
     }

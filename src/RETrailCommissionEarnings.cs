@@ -34,7 +34,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             DataView dvDistributorTemp = null;
             DataView dvCategoryTemp = null;
             DataView dvCustomerViewTemp = null;
-            string strDate = "";
+            string strExec = "";
             string strStartDate = "";
             string strEndDate = "";
             string strOrderBy = "";
@@ -158,10 +158,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 sqlParams[10].Value = processParameters.Item("IsExcle").Value;
                 sqlParams[11].Value = strFilterCondition;
 
-                strDate = DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spRETrailCommissonEarnings";
+                strExec = DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spRETrailCommissonEarnings";
                 dataSet = new DataSet("REEarningsDataSet");
 
-                dataSet = dataLibrary.ExecuteDataset(conn, System.Data.CommandType.StoredProcedure, strDate, sqlParams);
+                dataSet = dataLibrary.ExecuteDataset(conn, System.Data.CommandType.StoredProcedure, strExec, sqlParams);
                 if (dataSet.Tables.Count > 1)
                 {
                     dataSet.Tables[0].TableName = "RETrailCommissionEarningsTable";

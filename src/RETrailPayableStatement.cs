@@ -176,7 +176,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         internal DataSet ProcessReportData(ProcessParameters processParameters)
         {
-            string strDate = "";
+            string strExec = "";
             string strStartDate = "";
             string strEndDate = "";
             string strOrderBy = "";
@@ -196,8 +196,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 dvAMC = (DataView)processParameters.Item("TempAMC").Value;
                 dvFund = (DataView)processParameters.Item("TempFund").Value;
                 CreateTempTables();
-                strDate = "EXECUTE " + DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spRETrailPayableStatement '" + strEndDate.Replace("'", "''") + "', '" + strOrderBy.Replace("'", "''") + "'";
-                table = dataLibrary.GetDataTable(conn, strDate, "RETrailPayableTable");
+                strExec = "EXECUTE " + DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spRETrailPayableStatement '" + strEndDate.Replace("'", "''") + "', '" + strOrderBy.Replace("'", "''") + "'";
+                table = dataLibrary.GetDataTable(conn, strExec, "RETrailPayableTable");
                 dataSet = new DataSet("RETrailPayableSet");
                 dataSet.Tables.Add(table);
             }
@@ -215,7 +215,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                strDate = null;
+                strExec = null;
                 commonLib = null;
             }
 
