@@ -36,11 +36,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			DataView tempPolicyHolder = null;
 			DataView tempPolicyNo = null;
 			string strPolStatusId = "";
-			string  tempCustomerGroup = "";
+			string  tempAgency = "";
 			string tempGroupOrCustomer = "";
-			string tempSaleChnl = "";
+			string tempSaleChnlBranch = "";
 			string tempInsurer = "";
-			string tempBranch = "";
+			string tempSaleChnl = "";
 			string tempPolicyHolderSpName="";
 			string strFromDate = ""; 
 			string strToDate = ""; 
@@ -124,7 +124,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				//Agency
 				if(tempAgencyTable!=null && tempAgencyTable.Count > 0)
 				{
-					tempCustomerGroup = commonLibSQLDAL.CreateTempTable(connection,"TempAgencyTable",tempAgencyTable, "LookUpID");
+					tempAgency = commonLibSQLDAL.CreateTempTable(connection,"TempAgencyTable",tempAgencyTable, "LookUpID");
 				}
 				else 
 					commonLibSQLDAL.DropTempTable(connection,"TempAgencyTable");
@@ -132,7 +132,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				//Sales Channel Branch
 				if(tempBranchTable!=null && tempBranchTable.Count > 0)
 				{
-					tempSaleChnl = commonLibSQLDAL.CreateTempTable(connection,"TempSaleChnlBranchTable",tempBranchTable, "LookUpID");
+					tempSaleChnlBranch = commonLibSQLDAL.CreateTempTable(connection,"TempSaleChnlBranchTable",tempBranchTable, "LookUpID");
 				}
 				else 
 					commonLibSQLDAL.DropTempTable(connection,"TempSaleChnlBranchTable");
@@ -140,7 +140,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				//Sales Channel
 				if(tempSaleChnlTable!=null && tempSaleChnlTable.Count > 0)
 				{
-					tempBranch = commonLibSQLDAL.CreateTempTable(connection,"TempSalesChannelTable",tempSaleChnlTable, "LookUpID");
+					tempSaleChnl = commonLibSQLDAL.CreateTempTable(connection,"TempSalesChannelTable",tempSaleChnlTable, "LookUpID");
 				}
 				else 
 					commonLibSQLDAL.DropTempTable(connection,"TempSalesChannelTable");
@@ -216,9 +216,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				}
 
                 strSql = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spREPremiumDue '" 	
-					+tempCustomerGroup +"','"		
+					+tempAgency +"','"		
+					+tempSaleChnlBranch +"','"  
 					+tempSaleChnl +"','"  
-					+tempBranch +"','"  
 					+tempGroupOrCustomer +"','" 
 					+tempPolicyHolderSpName +"','" 
 					+tempInsurer +"','"

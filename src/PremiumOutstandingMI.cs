@@ -37,11 +37,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			DataView tempPolicyNo = null;
 			string strSql = "";
 			string strPolStatusId = "";
-			string  tempCustomerGroup = "";
+			string  tempAgency = "";
 			string tempGroupOrCustomer = "";
-			string tempSaleChnl = "";
+			string tempSaleChnlBranch = "";
 			string tempInsurer = "";
-			string tempBranch = "";
+			string tempSaleChnl = "";
 			string tempPolicyHolderSpName="";
 			string strFromDate = ""; 
 			string strToDate = ""; 
@@ -106,7 +106,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				//Agency
 				if(tempAgencyTable!=null && tempAgencyTable.Count > 0)
 				{
-					tempCustomerGroup = commonLibSQLDAL.CreateTempTable(connection,"TempAgencyTable",tempAgencyTable , "LookUpID");
+					tempAgency = commonLibSQLDAL.CreateTempTable(connection,"TempAgencyTable",tempAgencyTable , "LookUpID");
 				}
 				else 
 					commonLibSQLDAL.DropTempTable(connection,"TempAgencyTable");
@@ -114,7 +114,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				//Sales Channel Branch
 				if(tempBranchTable!=null && tempBranchTable.Count > 0)
 				{
-					tempSaleChnl = commonLibSQLDAL.CreateTempTable(connection,"TempSaleChnlBranchTable",tempBranchTable , "LookUpID");
+					tempSaleChnlBranch = commonLibSQLDAL.CreateTempTable(connection,"TempSaleChnlBranchTable",tempBranchTable , "LookUpID");
 				}
 				else 
 					commonLibSQLDAL.DropTempTable(connection,"TempSaleChnlBranchTable");
@@ -122,7 +122,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				//Sales Channel
 				if(tempSaleChnlTable!=null && tempSaleChnlTable.Count > 0)
 				{
-					tempBranch = commonLibSQLDAL.CreateTempTable(connection,"TempSalesChannelTable",tempSaleChnlTable , "LookUpID");
+					tempSaleChnl = commonLibSQLDAL.CreateTempTable(connection,"TempSalesChannelTable",tempSaleChnlTable , "LookUpID");
 				}
 				else 
 					commonLibSQLDAL.DropTempTable(connection,"TempSalesChannelTable");
@@ -198,9 +198,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				}
 				
 				strSql = "EXECUTE "+DBSettings.AppDBName(dataLibrary.DBInUse)+"."+DBSettings.DBObjectOwner+".spREPremiumOutstanding '" 	
-					+tempCustomerGroup +"','"		
+					+tempAgency +"','"		
+					+tempSaleChnlBranch +"','"  
 					+tempSaleChnl +"','"  
-					+tempBranch +"','"  
 					+tempGroupOrCustomer +"','" 
 					+tempPolicyHolderSpName +"','" 
 					+tempInsurer +"','"
@@ -216,9 +216,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				
 				//PremiumSchedule
 				strSql="EXECUTE "+DBSettings.AppDBName(dataLibrary.DBInUse)+"."+DBSettings.DBObjectOwner+".spREPremiumOutstandingPremSche '" 	
-					+tempCustomerGroup +"','"		
+					+tempAgency +"','"		
+					+tempSaleChnlBranch +"','"  
 					+tempSaleChnl +"','"  
-					+tempBranch +"','"  
 					+tempGroupOrCustomer +"','" 
 					+tempPolicyHolderSpName +"','" 
 					+tempInsurer +"','"

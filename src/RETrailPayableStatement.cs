@@ -300,12 +300,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </summary>
         public DataSet ProcessReportData(ProcessParameters processParameters)
         {
-            TrailPayableStatement trailCommission = null;
+            TrailPayableStatement trailPayableStatement = null;
             try
             {
 
-                trailCommission = new TrailPayableStatement(dataLibrary);
-                return trailCommission.ProcessReportData(processParameters);
+                trailPayableStatement = new TrailPayableStatement(dataLibrary);
+                return trailPayableStatement.ProcessReportData(processParameters);
             }
             catch
             {
@@ -314,7 +314,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             finally
             {
 
-                trailCommission = null;
+                trailPayableStatement = null;
             }
         }
 
@@ -323,11 +323,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </summary>
         public DataSet ProcessReportDataEx(ProcessParameters processParameters, string methodName)
         {
-            TrailPayableStatement trailCommission = null;
+            TrailPayableStatement trailPayableStatement = null;
             try
             {
-                trailCommission = new TrailPayableStatement(dataLibrary);
-                return trailCommission.ProcessReportDataEx(processParameters, methodName);
+                trailPayableStatement = new TrailPayableStatement(dataLibrary);
+                return trailPayableStatement.ProcessReportDataEx(processParameters, methodName);
             }
             catch
             {
@@ -335,7 +335,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                trailCommission = null;
+                trailPayableStatement = null;
             }
         }
 

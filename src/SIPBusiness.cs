@@ -95,12 +95,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         public System.Data.DataSet ProcessReportData(Bralerio.Shared.Report.ProcessParameters processParameters)
         {
-            Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.SIPBusiness objARNT = null;
+            Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.SIPBusiness objSIPBusiness = null;
 
             try
             {
-                objARNT = new Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.SIPBusiness(dataLibrary);
-                return objARNT.ProcessReportData(processParameters);
+                objSIPBusiness = new Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.SIPBusiness(dataLibrary);
+                return objSIPBusiness.ProcessReportData(processParameters);
             }
             catch
             {
@@ -108,7 +108,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                objARNT = null;
+                objSIPBusiness = null;
             }
         }
 

@@ -122,12 +122,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         public System.Data.DataSet ProcessReportData(Bralerio.Shared.Report.ProcessParameters processParameters)
         {
-            Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.SIPSTP objSIPExpiry = null;
+            Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.SIPSTP objSIPSTP = null;
 
             try
             {
-                objSIPExpiry = new Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.SIPSTP(dataLibrary);
-                return objSIPExpiry.ProcessReportData(processParameters);
+                objSIPSTP = new Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.SIPSTP(dataLibrary);
+                return objSIPSTP.ProcessReportData(processParameters);
             }
             catch
             {
@@ -135,18 +135,18 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                objSIPExpiry = null;
+                objSIPSTP = null;
             }
         }
 
         public System.Data.DataSet ProcessReportDataEx(Bralerio.Shared.Report.ProcessParameters processParameters, string methodName)
         {
-            Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.SIPSTP objSIPExpiry = null;
+            Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.SIPSTP objSIPSTP = null;
 
             try
             {
-                objSIPExpiry = new Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.SIPSTP(dataLibrary);
-                return objSIPExpiry.ProcessReportDataEx(processParameters, methodName);
+                objSIPSTP = new Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.SIPSTP(dataLibrary);
+                return objSIPSTP.ProcessReportDataEx(processParameters, methodName);
             }
             catch 
             {
@@ -154,7 +154,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                objSIPExpiry = null;
+                objSIPSTP = null;
             }
         }
     }

@@ -31,23 +31,23 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		internal DataSet ProcessReportData(ProcessParameters processParameters)
 		{
 			DataSet rEEarningsDataSet=null;
-			DataView tempArnTable=null; 
+			DataView tempSchemeTable=null; 
 			DataView tempDistTable=null; 
 			DataView tempBranchTable=null; 
 			DataView tableSalesChannel=null; 
 			DataView tableBroker=null; 
-			DataView tempSchemeTable=null; 
+			DataView tempFundClassTable=null; 
 			DataView tempCustomerTable=null; 
 			string sqlString=""; 
 			string startDate=""; 
 			string endDate=""; 
 			string orderBy=""; 
-			string arnTableName=""; 
+			string schemeTableName=""; 
 			string distTableName="";
 			string branchTableName="";
 			string salesChannelTableName="";
 			string brokerTableName="";
-			string schemeTableName="";
+			string fundClassTableName="";
 			string customerTableName="";
 			IDbConnection dbConnection=null;
 			CommonLib commonLib=null;
@@ -71,8 +71,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				tempBranchTable = (DataView)processParameters.Item("TempBranches").Value;
 				tableSalesChannel = (DataView)processParameters.Item("TempSalesChannel").Value;
 				tableBroker = (DataView)processParameters.Item("TempPrincipalBroker").Value;
-				tempSchemeTable = (DataView)processParameters.Item("TempFundClass").Value;
-				tempArnTable = (DataView)processParameters.Item("TempScheme").Value;
+				tempFundClassTable = (DataView)processParameters.Item("TempFundClass").Value;
+				tempSchemeTable = (DataView)processParameters.Item("TempScheme").Value;
 				tempCustomerTable = (DataView)processParameters.Item("TempCustomer").Value;
 				getSummary=Convert.ToInt32(processParameters.Item("getSummary").Value);
 				arnNumber=processParameters.Item("ARNNumb").Value.ToString();
@@ -125,18 +125,18 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					commonLib.DropTempTable(dbConnection,"TempPrincipalBroker");
 				}
 
-				if(tempSchemeTable!=null && tempSchemeTable.Count!=0)
+				if(tempFundClassTable!=null && tempFundClassTable.Count!=0)
 				{
-					schemeTableName = commonLib.CreateTempTable(dbConnection,"TempFundClass",tempSchemeTable,"LookUpID");
+					fundClassTableName = commonLib.CreateTempTable(dbConnection,"TempFundClass",tempFundClassTable,"LookUpID");
 				}
 				else
 				{
 					commonLib.DropTempTable(dbConnection,"TempFundClass");
 				}
 
-				if(tempArnTable!=null && tempArnTable.Count!=0)
+				if(tempSchemeTable!=null && tempSchemeTable.Count!=0)
 				{
-					arnTableName = commonLib.CreateTempTable(dbConnection,"TempScheme",tempArnTable,"LookUpID");
+					schemeTableName = commonLib.CreateTempTable(dbConnection,"TempScheme",tempSchemeTable,"LookUpID");
 				}
 				else
 				{
