@@ -175,7 +175,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					{
 						blnPolStatus=false;
 						//Trail,deffered,AP,Lap
-						strPolStatusId="9,7,6,5,4,3";
+						strPolStatusId="9,7,6,5,3";
 					}
 				}
 				else

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.OleDb;
+using System.Globalization;
 
 using Bralerio.Shared.Report;
 using Bralerio.Shared.VMGold;
@@ -140,7 +141,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             int transactionLevel = 0;
             try
             {
-                sql = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spGetUpfrontPayableRate " + fundID + "," + saleChanID + "," + tranTypeId + ", '" + tranDate + "'," + amount +", "+loadAmout+", "+transactionLevel+"";
+                sql = "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spGetUpfrontPayableRate " + fundID + "," + saleChanID + "," + tranTypeId + ", '" + tranDate + "'," + amount.ToString(CultureInfo.InvariantCulture) +", "+loadAmout.ToString(CultureInfo.InvariantCulture)+", "+transactionLevel+"";
                 dt = dataLibrary.GetDataTable(sql);
                 //Find Fund brokerage rule.
                 dr = dt.Select("FundID IS NOT NULL AND FundID <> 0");

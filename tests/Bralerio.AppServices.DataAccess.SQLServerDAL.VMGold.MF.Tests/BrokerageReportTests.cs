@@ -1,4 +1,5 @@
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;
@@ -86,7 +87,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 			+ "SELECT TranID, FundID, SaleChanID, TranTypeID, TranDate, AmountInvested, TranLoadAmou, SpecBrokPerc, SpecBrokAmou, 0.0 AS BrokRate, 0.0 AS BrokAmount FROM UXUpfrontStmt "
 			+ "WHERE TranDate BETWEEN @startDate AND @endDate AND SaleChanID IN (SELECT LookUpID FROM #TempSalesChannel) AND FundID IN (SELECT LookUpID FROM #TempFund) ORDER BY TranID\nGO\n"
 			+ "CREATE PROCEDURE spGetUpfrontPayableRate @FundID, @SaleChanID, @TranTypeID, @TranDate, @Amount, @Load, @Level AS "
-			+ "SELECT FundID, TranTypeID, CalcOn, BrokRate FROM UXUpfrontRate WHERE FundID IN (@FundID, 0) ORDER BY rowid";
+			+ "SELECT FundID, TranTypeID, CalcOn, BrokRate FROM UXUpfrontRate WHERE FundID IN (@FundID, 0) AND @Level = 0 ORDER BY rowid";
 
 		private static DataTable PayableStatementFor(string rows, string rates)
 		{
@@ -103,6 +104,17 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 
 			Assert.Equal(new object[] { 1.5, 15.0, 2.0, 40.0 }, new[] { statement.Rows[0]["BrokRate"], statement.Rows[0]["BrokAmount"], statement.Rows[1]["BrokRate"], statement.Rows[1]["BrokAmount"] });
 			Assert.Equal(2, statement.Rows.Count);
+
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("en-ZA");
+			try
+			{
+				Assert.Equal(20.01, PayableStatementFor("(1, 1, 3, 1, '2024-04-05', 1000.5, 50, 0, 0)", "(1, 1, 1, 2.0)").Rows[0]["BrokAmount"]);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

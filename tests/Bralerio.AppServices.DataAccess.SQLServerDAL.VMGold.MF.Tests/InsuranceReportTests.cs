@@ -116,7 +116,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 			DataSet empty = report.ProcessReportData(MIParameters("TempPolicyStatus", Host.View(), "IncludeRecord", false, "IncludeLapsed", true, "Intimation", false));
 
 			Assert.Equal("9,7,6,5,3,8,4|False", Host.Line(none.Tables[0]));
-			Assert.Equal("9,7,6,5,4,3,4|False", Host.Line(empty.Tables[0]));
+			Assert.Equal("9,7,6,5,3,4|False", Host.Line(empty.Tables[0]));
 		}
 
 		[Fact]
@@ -135,6 +135,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.Tests
 			Assert.Equal("#TempAgencyTable|#TempSaleChnlBranchTable|#TempSalesChannelTable|#TempGrouTable|#TempCustomerTable|#TempInsurerTable|01/Apr/2024|30/Apr/2024",
 				Host.Line(result.Tables[2]));
 			Assert.Equal("PremiumSchedule", result.Tables[2].TableName);
+
+			DataSet empty = new PremiumOutstandingMI(dataLib).ProcessReportData(MIParameters("InsureID", 40, "Type", 1, "RecordOnlyPolicy", false, "LapsedPolicy", false,
+				"Intimation", false, "TempPolicyStatus", Host.View()));
+			Assert.Equal("9,7,6,5,3", empty.Tables["REPremOutstandingData"].Rows[0]["Statuses"]);
 		}
 
 		[Fact]
